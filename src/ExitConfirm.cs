@@ -1,0 +1,152 @@
+using UnityEngine;
+using UnityEngine.UI;
+using DG.Tweening;
+
+public class ExitConfirm : MonoBehaviour {
+
+	// Attributes
+
+	bool IsHomeClicked;
+
+	public GameObject closeButton;
+	public GameObject logoImage;
+
+	// Getter&Setter
+
+	public Tetris mode { get; set; }
+
+	public bool isShowing;
+
+	// Events
+
+	void Start () {
+
+		// Labels are set once, so a later language change is not picked up.
+		SetTextOfButtons ();
+
+	}
+
+	void Update () {
+		
+	}
+
+	void SetLogoImage(){
+
+		if (Common.IsChinese ()) {
+			this.logoImage.GetComponent<Image> ().sprite = Resources.Load ("logoconfirm_c", typeof(Sprite))as Sprite;
+		} else {
+			this.logoImage.GetComponent<Image> ().sprite = Resources.Load ("logoconfirm_e", typeof(Sprite))as Sprite;
+		}
+
+	}
+		
+	void SetTextOfButtons(){
+
+
+		Button[] Buttons = this.gameObject.GetComponentsInChildren<Button> ();
+
+		foreach (Button butt in Buttons) {
+
+			Text firsttext_of_butt = butt.gameObject.GetComponentInChildren<Text> ();
+
+			if (butt.name == "HomeButton") {
+				if (Common.IsChinese ()) {
+					firsttext_of_butt.text = "主页";
+
+				} else {
+					firsttext_of_butt.text = "Home";
+				}
+
+			}else if (butt.name == "ContinueButton") {
+				if (Common.IsChinese ()) {
+					firsttext_of_butt.text = "继续";
+				} else {
+					firsttext_of_butt.text = "Continue";
+				}
+			}
+
+			// Applied to every child button, including ones that are neither Home nor Continue.
+			float size = (Common.IsChinese()==true)? 0.75f: 0.5f;
+			Common.SetFontSize(butt.gameObject,size);
+		}
+
+
+
+	}
+		
+
+	// Function
+
+	public void PlayInAnimation(){
+		isShowing = true;
+		this.gameObject.SetActive (true);
+
+		mode.gameManager.DarkenGameBackground ();
+
+		float swidth = Common.GetWidth(mode.gameManager.gameUIPanel.GetComponent<RectTransform>()); 
+		float sheight = Common.GetHight(mode.gameManager.gameUIPanel.GetComponent<RectTransform>()); 
+
+
+		float srcpos_y = mode.gameManager.exitConfirmPanel.GetComponent<RectTransform> ().rect.height;
+
+		// Starts half a panel height above the top edge so the panel enters from off-screen. For
+		// example, sheight 1920 and panel height 400 give a start y of 2120 and an end y of 960.
+		Vector3 srcPosition = new Vector3 (swidth/2, sheight + srcpos_y/2, 0);
+		Vector3 destPosition = new Vector3 (swidth/2, sheight/2, 0);
+		this.gameObject.transform.position = srcPosition;
+		this.gameObject.transform.DOMove (destPosition, 0.5f, false);
+	}
+
+	void OnOutAnimationComplete(bool isHomeClicked){
+		
+		isShowing = false;
+		this.gameObject.SetActive (false);
+		mode.gameManager.BrightenGameBackground ();
+		// Restores full opacity after the fade-out so the next PlayInAnimation is not invisible.
+		Common.ResetPanelColor (this.gameObject, 1.0f);
+
+		// Throws unless mode implements IConfirmHandler.
+		IConfirmHandler handler = (IConfirmHandler)mode;
+		if (isHomeClicked) {
+			handler.OnHomeOfExitConfirmClick ();
+		} else {
+			handler.OnContinueOfExitConfirmClick ();
+		}
+	}
+
+	// Call Back of Animation
+	public void OnContinueClick(){
+
+		IsHomeClicked = false;
+		Common.PlayPanelFadeOutAnimation(this.gameObject, Common.durationPanelFade).OnComplete(() => {
+			// Reads the field when the fade finishes, not when clicked, so a second click during
+			// the fade decides which handler runs.
+			this.OnOutAnimationComplete(IsHomeClicked);
+		});
+	}
+		
+	public void OnHomeClick(){
+
+		IsHomeClicked = true;
+
+		Common.PlayPanelFadeOutAnimation(this.gameObject, Common.durationPanelFade).OnComplete(() => {
+			this.OnOutAnimationComplete(IsHomeClicked);
+		});
+	}
+
+
+	/// <summary>
+	/// Closing calls no handler; it only unpauses the game.
+	/// </summary>
+	public void OnCloseClick(){
+
+		Common.PlayPanelFadeOutAnimation(this.gameObject, Common.durationPanelFade).OnComplete(() => {
+			mode.gameManager.BrightenGameBackground();
+			this.gameObject.SetActive(false);
+			this.isShowing = false;
+			Common.ResetPanelColor (this.gameObject, 1.0f);
+			mode.pause = false;
+		});
+
+	}	
+}

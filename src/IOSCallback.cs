@@ -1,0 +1,66 @@
+using UnityEngine;
+
+public class IOSCallback : MonoBehaviour {
+
+    public GameManager gameManager;
+
+	// Use this for initialization
+	void Start () {
+	
+	}
+	
+	// Update is called once per frame
+	void Update () {
+	
+	}
+
+    /// <summary>
+    /// Each handler uses gameManager, so it must be assigned before a share result arrives.
+    /// </summary>
+    public void OnShareScoreSuccessHandler()
+    {
+        // The result panel gets the game manager and the outcome before Show, so it can display
+        // it.
+        var sr = gameManager.gameOverPanel.GetComponent<GameOver>().shareScoreResultPanel.GetComponent<ShareScoreResult>();
+        sr.gameManager = gameManager;
+        sr.shareSuccess = true;
+        sr.Show();
+    }
+
+    public void OnShareScoreFailedHandler()
+    {
+        var sr = gameManager.gameOverPanel.GetComponent<GameOver>().shareScoreResultPanel.GetComponent<ShareScoreResult>();
+        sr.gameManager = gameManager;
+        sr.shareSuccess = false;
+        sr.Show();
+    }
+
+    /// <summary>
+    /// An invalid share shows no result panel; it only brightens the background again.
+    /// </summary>
+    public void OnShareScoreInvalidHandler()
+    {
+        gameManager.BrightenGameOverBackground();
+    }
+
+    public void OnShareModeSuccessHandler()
+    {
+        var sr = gameManager.shareModeResultPanel.GetComponent<ShareModeResult>();
+        sr.gameManager = gameManager;
+        sr.shareSuccess = true;
+        sr.Show();
+    }
+
+    public void OnShareModeFailedHandler()
+    {
+        var sr = gameManager.shareModeResultPanel.GetComponent<ShareModeResult>();
+        sr.gameManager = gameManager;
+        sr.shareSuccess = false;
+        sr.Show();
+    }
+
+    public void OnShareModeInvalidHandler()
+    {
+        gameManager.BrightenWelcomeBackground();
+    }
+}

@@ -1,0 +1,10 @@
+/// <summary>
+/// Touch callbacks without a group index.
+/// </summary>
+public interface ITouchHandler 
+{
+	void OnMoveLeftTouch(int offset);
+	void OnMoveRightTouch(int offset);
+	void OnMoveDownTouch();
+	void OnRotateTouch();
+}

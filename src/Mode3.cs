@@ -1,0 +1,369 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// Four-board mode. It redeclares every static cache so its arrays never share storage with Mode2's
+/// three-board arrays.
+/// </summary>
+public class Mode3 : Mode2
+{
+    //==============================================================================
+    //parameters,4players
+    public override int groupCount { get { return 4; } }
+    public override int modeIndex { get { return 3; } }
+    public override float blockScale { get { return 0.3f; } }
+    public override int rowCount { get { return 21; } }
+
+    public override int colCount { get { return 11; } }
+
+
+
+
+    //==============================================================================
+    //data set
+
+    public override GameManager gameManager { get; set; }
+    public override bool gameOver { get; set; }
+    public override bool pause { get; set; }
+    public override bool isRestartConfirmed { get; set; }
+
+    public override float sensitivity { get; set; }
+
+
+    static Vector3[] m_OriginPositions;
+    public override Vector3[] originPositions
+    {
+        get
+        {
+            if (m_OriginPositions == null)
+            {
+                m_OriginPositions = new Vector3[groupCount];
+                // With 0.3 scale and 11 columns, board 0 starts at -0.3 * 28 = -8.4 and board 1 at
+                // -0.3 * 13 = -3.9; the right pair starts at 0.6 and 5.1, with a 4-cell gap
+                // between boards.
+                m_OriginPositions[0] = new Vector3(-blockScale * (colCount + 4 + colCount + 2), -2.8f, 0f);
+                m_OriginPositions[1] = new Vector3(-blockScale * (colCount + 2), -2.8f, 0f);
+                m_OriginPositions[2] = new Vector3(blockScale * (2), -2.8f, 0f);
+                m_OriginPositions[3] = new Vector3(blockScale * (2 + colCount + 4), -2.8f, 0f);
+            }
+            return m_OriginPositions;
+        }
+    }
+
+    static int[] m_LastRandomIndexes;
+    public override int[] lastRandomIndexes
+    {
+        get
+        {
+            if (m_LastRandomIndexes == null)
+            {
+                m_LastRandomIndexes = new int[groupCount];
+                for (int i = 0; i < m_LastRandomIndexes.Length; i++)
+                {
+                    m_LastRandomIndexes[i] = -1;
+                }
+            }
+            return m_LastRandomIndexes;
+        }
+    }
+
+    static Shape[] m_CurrentShapes;
+    public override Shape[] currentShapes
+    {
+        get
+        {
+            if (m_CurrentShapes == null)
+            {
+                m_CurrentShapes = new Shape[groupCount];
+            }
+            return m_CurrentShapes;
+        }
+    }
+
+    static ShapeTip[] m_CurrentShapeTips;
+    public override ShapeTip[] currentShapeTips
+    {
+        get
+        {
+            if (m_CurrentShapeTips == null)
+            {
+                m_CurrentShapeTips = new ShapeTip[groupCount];
+
+            }
+            return m_CurrentShapeTips;
+        }
+    }
+
+    static Shape[] m_CurrentShapesTouching;
+    public override Shape[] currentShapesTouching
+    {
+        get
+        {
+            if (m_CurrentShapesTouching == null)
+            {
+                m_CurrentShapesTouching = new Shape[groupCount];
+            }
+            return m_CurrentShapesTouching;
+        }
+    }
+
+
+    static List<Blockbg>[] m_Blockbgs;
+    public override List<Blockbg>[] blockbgs
+    {
+
+        get
+        {
+            if (m_Blockbgs == null)
+            {
+                m_Blockbgs = new List<Blockbg>[groupCount];
+                for (int i = 0; i < groupCount; i++)
+                {
+                    m_Blockbgs[i] = new List<Blockbg>();
+                }
+            }
+            return m_Blockbgs;
+
+        }
+    }
+    static List<Shape>[] m_ShapesExists;
+    public override List<Shape>[] shapesExists
+    {
+        get
+        {
+            if (m_ShapesExists == null)
+            {
+                m_ShapesExists = new List<Shape>[groupCount];
+                for (int i = 0; i < groupCount; i++)
+                {
+                    m_ShapesExists[i] = new List<Shape>();
+                }
+            }
+            return m_ShapesExists;
+        }
+    }
+
+    static List<Block>[] m_BlocksExists;
+    public override List<Block>[] blocksExists
+    {
+        get
+        {
+            if (m_BlocksExists == null)
+            {
+                m_BlocksExists = new List<Block>[groupCount];
+                for (int i = 0; i < groupCount; i++)
+                {
+                    m_BlocksExists[i] = new List<Block>();
+                }
+            }
+            return m_BlocksExists;
+        }
+    }
+
+    static List<int[]>[] m_CoordinatesExists;
+    public override List<int[]>[] coordinatesExists
+    {
+        get
+        {
+            if (m_CoordinatesExists == null)
+            {
+                m_CoordinatesExists = new List<int[]>[groupCount];
+                for (int i = 0; i < groupCount; i++)
+                {
+                    m_CoordinatesExists[i] = new List<int[]>();
+                }
+            }
+            return m_CoordinatesExists;
+        }
+    }
+
+    static List<int[]>[] m_CoordinatesHole;
+    public override List<int[]>[] coordinatesHole
+    {
+        get
+        {
+            if (m_CoordinatesHole == null)
+            {
+                m_CoordinatesHole = new List<int[]>[groupCount];
+                for (int i = 0; i < groupCount; i++)
+                {
+                    m_CoordinatesHole[i] = new List<int[]>();
+                }
+            }
+            return m_CoordinatesHole;
+        }
+    }
+
+    static List<int[]>[][] m_SubsetCoordinatesExists;
+    public override List<int[]>[][] subsetsCoordinatesExists
+    {
+        get
+        {
+            if (m_SubsetCoordinatesExists == null)
+            {
+                // The outer length is rowCount, so only the first four slots are filled and the
+                // rest stay null.
+                m_SubsetCoordinatesExists = new List<int[]>[rowCount][];
+                for (int i = 0; i < groupCount; i++)
+                {
+                    List<int[]>[] temp1 = new List<int[]>[rowCount];
+                    for (int j = 0; j < temp1.Length; j++)
+                    {
+                        temp1[j] = new List<int[]>();
+                    }
+                    m_SubsetCoordinatesExists[i] = temp1;
+                }
+            }
+            return m_SubsetCoordinatesExists;
+        }
+    }
+
+    static List<int>[] m_MaxRowsInBlocksExists;
+    public override List<int>[] maxRowsInBlocksExists
+    {
+        get
+        {
+            if (m_MaxRowsInBlocksExists == null)
+            {
+                m_MaxRowsInBlocksExists = new List<int>[groupCount];
+                for (int i = 0; i < groupCount; i++)
+                {
+                    m_MaxRowsInBlocksExists[i] = new List<int>();
+                }
+            }
+            return m_MaxRowsInBlocksExists;
+        }
+    }
+
+    static GameObject[][] m_PendingRandomShapeQuenes;
+    public override GameObject[][] pendingRandomShapeQuenes
+    {
+        get
+        {
+            if (m_PendingRandomShapeQuenes == null)
+            {
+                // This relies on Common.pendingCount being at least 4.
+                m_PendingRandomShapeQuenes = new GameObject[Common.pendingCount][];
+                for (int i = 0; i < groupCount; i++)
+                {
+                    GameObject[] temp1 = new GameObject[Common.pendingCount];
+                    m_PendingRandomShapeQuenes[i] = temp1;
+                }
+            }
+            return m_PendingRandomShapeQuenes;
+        }
+    }
+
+
+    static Vector3[][] m_PositionsPendingRandomShapes;
+    public override Vector3[][] positionsPendingRandomShapes
+    {
+        get
+        {
+            if (m_PositionsPendingRandomShapes == null)
+            {
+                m_PositionsPendingRandomShapes = new Vector3[groupCount][];
+                for (int i = 0; i < groupCount; i++)
+                {
+                    m_PositionsPendingRandomShapes[i] = Common.GetPositionsPendingShape(this, i);
+                }
+                return m_PositionsPendingRandomShapes;
+            }
+            else
+            {
+                return m_PositionsPendingRandomShapes;
+            }
+
+
+        }
+    }
+
+
+
+    static GameObject[] m_NewScoreTextObjs;
+    public override GameObject[] newScoreTextObjs
+    {
+
+        get
+        {
+            if (m_NewScoreTextObjs == null)
+            {
+                m_NewScoreTextObjs = new GameObject[groupCount];
+            }
+            return m_NewScoreTextObjs;
+
+        }
+    }
+
+    static List<GameObject> m_Spliters;
+    public override List<GameObject> spliters
+    {
+        get
+        {
+            if (m_Spliters == null)
+            {
+                m_Spliters = new List<GameObject>();
+            }
+            return m_Spliters;
+        }
+    }
+    static List<Block>[] m_Blocks4GameOver;
+    public override List<Block>[] blocks4GameOver
+    {
+        get
+        {
+            if (m_Blocks4GameOver == null)
+            {
+                m_Blocks4GameOver = new List<Block>[groupCount];
+                for (int i = 0; i < groupCount; i++)
+                {
+                    m_Blocks4GameOver[i] = new List<Block>();
+                }
+            }
+            return m_Blocks4GameOver;
+        }
+    }
+
+    static Vector2[] m_SpliterPositions;
+    public override Vector2[] spliterPositions
+    {
+        get
+        {
+            if (m_SpliterPositions == null)
+            {
+                // Four boards need three dividers, at x = -4.5, 0 and 4.5.
+                m_SpliterPositions = new Vector2[groupCount - 1];
+                m_SpliterPositions[0] = new Vector2(-blockScale * (2 + colCount + 2), 0f);
+                m_SpliterPositions[1] = new Vector2(0f, 0f);
+                m_SpliterPositions[2] = new Vector2(blockScale * (2 + colCount + 2), 0f);
+            }
+            return m_SpliterPositions;
+        }
+    }
+
+    static int[] m_Rounds;
+    public override int[] rounds
+    {
+        get
+        {
+            if (m_Rounds == null)
+            {
+                m_Rounds = new int[groupCount];
+                for (int i = 0; i < m_Rounds.Length; i++)
+                {
+                    m_Rounds[i] = 0;
+                }
+            }
+            return m_Rounds;
+        }
+    }
+
+    //==============================================================================
+    //overridable methods,these methods are same when each class was implemented
+
+    public override float GetOffsetNewScoreDst()
+    {
+        // Larger than Mode2's 2f because this layout is wider.
+        return 3.4f;
+    }
+}
