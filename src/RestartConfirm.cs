@@ -77,7 +77,7 @@ public class RestartConfirm : MonoBehaviour {
         isShowing = false; 
         gameObject.SetActive(false);
         mode.gameManager.BrightenGameBackground();
-        Common.ResetPanelColor(gameObject);
+        Common.ResetPanelColor(gameObject, 1f);
         // This cast throws if the current mode does not implement IConfirmHandler.
         IConfirmHandler confirmHandler = (IConfirmHandler)mode;
         if (isRestartClicked)

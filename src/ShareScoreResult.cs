@@ -104,10 +104,10 @@ public class ShareScoreResult : MonoBehaviour
 				PlayerPrefs.SetString ("LastShareTime" + gameManager.modeIndex, DateTime.Now.ToString ());
 				TimeSpan timeSpan = DateTime.Now.Subtract (lastShareTime);
 				// Days counts whole 24-hour spans from the last share. A share 23 hours later
-				// still counts up, one 25 hours later resets to 0.
+				// still counts up, one 25 hours later starts again at 1.
 				if (timeSpan.Days >= 1) {
-					gameManager.mode.countShareScore = 0;
-					PlayerPrefs.SetInt ("ShareCount" + gameManager.modeIndex, 0);
+					gameManager.mode.countShareScore = 1;
+					PlayerPrefs.SetInt ("ShareCount" + gameManager.modeIndex, 1);
 				} else {
 					gameManager.mode.countShareScore = PlayerPrefs.GetInt ("ShareCount" + gameManager.modeIndex);
 					gameManager.mode.countShareScore++;
