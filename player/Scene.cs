@@ -49,7 +49,7 @@ public class Scene {
 
     GameObject Control(string name, GameObject parent, float x, float y, Type type, Action onChange) {
         GameObject go = UI(name, parent, x, y, 500, 80, type);
-        Label("Label", go, x, y, 500, 80);
+        if (type == typeof(Toggle)) Label("Label", go, x, y, 500, 80);
         changeHandlers[go] = onChange;
         return go;
     }

@@ -142,7 +142,7 @@ namespace UnityEngine {
             Host.Write("android: new " + className + Args(args));
         }
 
-        AndroidJavaObject(string label) { this.label = label; }
+        internal AndroidJavaObject(string label) { this.label = label; }
 
         internal static string Args(object[] args) {
             return "(" + string.Join(", ", args.Select(a => a is string ? "\"" + a + "\"" : a is AndroidJavaObject ? ((AndroidJavaObject)a).label : Convert.ToString(a, CultureInfo.InvariantCulture))) + ")";
@@ -161,6 +161,8 @@ namespace UnityEngine {
     }
 
     public class AndroidJavaClass : AndroidJavaObject {
-        public AndroidJavaClass(string className) : base(className) { }
+        public AndroidJavaClass(string className) : base(className) {
+            Host.Write("android: class " + className);
+        }
     }
 }

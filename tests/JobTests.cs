@@ -65,7 +65,7 @@ public class JobTests : GameTest {
         SaveGame(1, Cells(0, 5) + "#" + Cells(0, 5), "A,0#A,0", Queue + "#" + Queue);
         ContinueSaved(1);
         Mode1 mode = (Mode1)gm.mode;
-        Assert.Equal(1, mode.spliters.Count);
+        Assert.Single(mode.spliters);
         Assert.All(mode.currentShapes, s => Assert.Equal("A", s.shapeName));
         Assert.Equal("#####+#####", Row(1, 0));
 
