@@ -16,9 +16,9 @@ namespace DG.Tweening {
     public delegate T DOGetter<T>();
     public delegate void DOSetter<T>(T pNewValue);
 
-    public enum Ease { Unset, Linear, InSine, OutSine, InOutSine, InQuad, OutQuad, InOutQuad, OutBounce }
+    public enum Ease { OutQuad, InSine, OutSine, InOutSine, OutBounce }
 
-    public enum RotateMode { Fast, FastBeyond360, WorldAxisAdd, LocalAxisAdd }
+    public enum RotateMode { Fast, LocalAxisAdd }
 
     public abstract class Tween {
         internal float duration;
@@ -74,12 +74,9 @@ namespace DG.Tweening {
 
         static float Eased(Ease e, float f) {
             switch (e) {
-                case Ease.Linear: return f;
                 case Ease.InSine: return 1f - (float)Math.Cos(f * Math.PI / 2);
                 case Ease.OutSine: return (float)Math.Sin(f * Math.PI / 2);
                 case Ease.InOutSine: return (float)(1 - Math.Cos(f * Math.PI)) / 2;
-                case Ease.InQuad: return f * f;
-                case Ease.InOutQuad: return f < 0.5f ? 2 * f * f : 1 - 2 * (1 - f) * (1 - f);
                 case Ease.OutBounce: return OutBounce(f);
                 default: return 1 - (1 - f) * (1 - f);
             }
@@ -191,7 +188,7 @@ namespace DG.Tweening {
         public static Tweener DORotate(this Transform target, Vector3 endValue, float duration, RotateMode mode = RotateMode.Fast) {
             return Make(target, duration, () => {
                 Vector3 from = target.localEulerAngles;
-                Vector3 to = mode == RotateMode.LocalAxisAdd || mode == RotateMode.WorldAxisAdd ? from + endValue : endValue;
+                Vector3 to = mode == RotateMode.LocalAxisAdd ? from + endValue : endValue;
                 return f => target.localEulerAngles = Lerp(from, to, f);
             });
         }

@@ -157,7 +157,6 @@ namespace UnityEngine {
         public override string name { get { return gameObject.name; } set { gameObject.name = value; } }
 
         public T GetComponent<T>() { return gameObject.GetComponent<T>(); }
-        public T GetComponentInChildren<T>() { return gameObject.GetComponentInChildren<T>(); }
         public T[] GetComponentsInChildren<T>() { return gameObject.GetComponentsInChildren<T>(); }
     }
 
@@ -214,8 +213,6 @@ namespace UnityEngine {
         // Rotation is kept as Euler angles and turns nothing.
         public Vector3 localEulerAngles { get; set; }
         public Transform parent { get { return m_Parent; } }
-        public int childCount { get { return children.Count; } }
-        public Transform GetChild(int index) { return children[index]; }
 
         public void SetParent(Transform newParent) {
             if (m_Parent != null) m_Parent.children.Remove(this);

@@ -95,9 +95,9 @@ namespace UnityEngine {
         }
     }
 
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+    public enum TouchPhase { Began, Moved, Ended }
 
-    public enum KeyCode { None, Escape }
+    public enum KeyCode { Escape }
 
     public struct Touch {
         public int fingerId { get; set; }
