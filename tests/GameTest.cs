@@ -100,7 +100,8 @@ public abstract class GameTest : IDisposable {
     protected void PlayToGameOver(int score) {
         SaveGame(0, string.Join("|", Enumerable.Range(0, 18).Select(r => r + ",5")), "I,1", Queue, score);
         ContinueSaved(0);
-        WaitUntil(() => gm.display == "GameOver", 20);
+        WaitUntil(() => Row(0, 0) == "###########" && Row(0, 20) == "###########", 20);
+        WaitUntil(() => gm.display == "GameOver", 5);
         Do("wait 2.5");
     }
 }
