@@ -45,6 +45,10 @@ public abstract class GameTest : IDisposable {
     // Runs player commands; each must be accepted and the game must log no error.
     protected void Do(params string[] commands) {
         foreach (string c in commands) Assert.Null(player.Do(c));
+        AssertNoErrors();
+    }
+
+    static void AssertNoErrors() {
         Assert.Equal("", string.Join("\n", Host.log.Where(l => l.StartsWith("error"))));
     }
 
@@ -65,7 +69,7 @@ public abstract class GameTest : IDisposable {
     protected void WaitUntil(Func<bool> condition, float seconds) {
         for (int i = 0; i < seconds * 60 && !condition(); i++) Host.Frame();
         Assert.True(condition());
-        Assert.DoesNotContain(Host.log, l => l.StartsWith("error"));
+        AssertNoErrors();
     }
 
     // One board row as the screen print shows it: # block, + drop tip, . empty.
