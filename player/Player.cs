@@ -27,6 +27,7 @@ public class Player {
             string error = player.Do(line);
             if (error != null) Console.WriteLine(error);
         }
+        Host.Quit();
     }
 
     // Runs one command; answers an error line, or null.

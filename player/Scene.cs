@@ -150,6 +150,8 @@ public class Scene {
         settings.closeButton = Button("CloseButton", settingsObj, 1420, 900, 80, 80, settings.OnCloseClick);
 
         gm.aboutPanel = Panel("AboutPanel", 1000, 800, false);
+        GameObject aboutPanel = gm.aboutPanel;
+        Button("CloseButton", aboutPanel, 1420, 900, 80, 80, () => aboutPanel.SetActive(false));
         gm.iAPPanel = Panel("IAPPanel", 1000, 600, false);
 
         // Dialogs over the welcome screen.

@@ -138,6 +138,7 @@ namespace UnityEngine {
         }
 
         public static void Quit() {
+            if (quitRequested) return;
             foreach (MonoBehaviour b in behaviours.ToArray()) {
                 if (!b.destroyed) Call(b, "OnApplicationQuit");
             }

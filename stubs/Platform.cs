@@ -75,7 +75,7 @@ namespace UnityEngine {
             }
         }
 
-        public static void Quit() { Host.quitRequested = true; }
+        public static void Quit() { Host.Quit(); }
 
         // No renderer here: writes a blank file of that name.
         public static void CaptureScreenshot(string filename) {

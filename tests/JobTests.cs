@@ -236,6 +236,8 @@ public class JobTests : GameTest {
 
         Do("click AboutButton");
         Assert.True(gm.aboutPanel.activeSelf);
+        Do("click AboutPanel/CloseButton");
+        Assert.False(gm.aboutPanel.activeSelf);
         Do("click RateButton");
         Assert.True(Logged("analytics: Event rate"));
         Assert.True(Logged("android: com.unity3d.player.UnityPlayer.currentActivity.rate()"));
@@ -347,6 +349,7 @@ public class JobTests : GameTest {
     public void EscapeOnWelcome_QuitsTheGame() {
         Do("wait 0.5", "key escape");
         Assert.True(Host.quitRequested);
+        Assert.Single(Host.log, "analytics: onKillProcess");
     }
 
     [Fact]
