@@ -149,9 +149,8 @@ public class Scene {
         settings.aboutButton = Button("AboutButton", settingsObj, 1160, 440, 300, 100, settings.OnAboutClick);
         settings.closeButton = Button("CloseButton", settingsObj, 1420, 900, 80, 80, settings.OnCloseClick);
 
-        gm.aboutPanel = Panel("AboutPanel", 1000, 800, false);
-        GameObject aboutPanel = gm.aboutPanel;
-        Button("CloseButton", aboutPanel, 1420, 900, 80, 80, () => aboutPanel.SetActive(false));
+        GameObject about = gm.aboutPanel = Panel("AboutPanel", 1000, 800, false);
+        Button("CloseButton", about, 1420, 900, 80, 80, () => about.SetActive(false));
         gm.iAPPanel = Panel("IAPPanel", 1000, 600, false);
 
         // Dialogs over the welcome screen.
