@@ -99,6 +99,10 @@ public class ExitConfirm : MonoBehaviour {
 
 	void OnOutAnimationComplete(bool isHomeClicked){
 		
+		// A second click during the fade finds the panel already closed by the first.
+		if (!isShowing) {
+			return;
+		}
 		isShowing = false;
 		this.gameObject.SetActive (false);
 		mode.gameManager.BrightenGameBackground ();
@@ -119,9 +123,8 @@ public class ExitConfirm : MonoBehaviour {
 
 		IsHomeClicked = false;
 		Common.PlayPanelFadeOutAnimation(this.gameObject, Common.durationPanelFade).OnComplete(() => {
-			// Reads the field when the fade finishes, not when clicked, so a second click during
-			// the fade decides which handler runs.
-			this.OnOutAnimationComplete(IsHomeClicked);
+			// The first click's own choice runs; a second click during the fade is dropped.
+			this.OnOutAnimationComplete(false);
 		});
 	}
 		
@@ -130,7 +133,7 @@ public class ExitConfirm : MonoBehaviour {
 		IsHomeClicked = true;
 
 		Common.PlayPanelFadeOutAnimation(this.gameObject, Common.durationPanelFade).OnComplete(() => {
-			this.OnOutAnimationComplete(IsHomeClicked);
+			this.OnOutAnimationComplete(true);
 		});
 	}
 

@@ -385,7 +385,8 @@ public class GameManager : MonoBehaviour {
                     	break;
                     }
                     for(var j=0; j<mode.currentShapeTips.Length; j++) {
-                    	if(mode.currentShapeTips[j] == null && !touchValidDict[touchId]) {
+                    	if(mode.currentShapeTips[j] == null) {
+                    		touchValidDict[touchId] = false;
                     		break;
                     	}
                     }

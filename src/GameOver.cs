@@ -106,15 +106,17 @@ public class GameOver : MonoBehaviour
         int bestScore = PlayerPrefs.GetInt("BestScore" + mode.modeIndex);
         bestScoreUpdating = bestScore;
 
-        bestScore += Common.shareScoreBonus;
-        // The bonus is added to the stored best score whether or not the new score beats it.
+        // The stored best score takes the new score only when the bonus lifts it past the best.
+        bestScore = System.Math.Max(bestScore, mode.score);
         PlayerPrefs.SetInt("BestScore" + mode.modeIndex, bestScore);
         DOTween.To(() => bestScoreUpdating, x => bestScoreUpdating = x, bestScore, 2f).SetEase(Ease.InOutSine);
     }
 
     public void PlayCoinAnimation()
     {
-        // Adds 360 degrees about the local Y axis every 0.7 seconds; -1 loops forever.
+        // Adds 360 degrees about the local Y axis every 0.7 seconds; -1 loops forever. The spin of
+        // an earlier game over is stopped first, so spins never stack.
+        coinImage.GetComponent<RectTransform>().DOKill();
         coinImage.GetComponent<RectTransform>().DORotate(new Vector3(0f, 360f, 0f), 0.7f, RotateMode.LocalAxisAdd).SetLoops(-1);
     }
 

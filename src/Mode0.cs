@@ -765,14 +765,15 @@ public class Mode0 : Tetris, IConfirmHandler, IGameOverHandler, ISettingsHandler
 
         singleSequence.Insert(0f, subSequence1);
         singleSequence.Insert(0f, subSequence2);
-        singleSequence.OnComplete(OnNewScoreMoveAnimationComplete);
+        GameObject scoreTextObj = newScoreTextObj;
+        singleSequence.OnComplete(() => OnNewScoreMoveAnimationComplete(newScore, scoreTextObj));
     }
 
     /// <summary>
     /// Score is only credited when the flying text lands, so a game ending mid-animation can save a
     /// best score without the last clear.
     /// </summary>
-    private void OnNewScoreMoveAnimationComplete() {
+    private void OnNewScoreMoveAnimationComplete(int newScore, GameObject newScoreTextObj) {
         ScoreText scoreText = gameManager.scoreText.GetComponent<ScoreText>();
         scoreText.lastScore = score;
         score += newScore;
@@ -781,10 +782,10 @@ public class Mode0 : Tetris, IConfirmHandler, IGameOverHandler, ISettingsHandler
 
         scoreText.PlayScoreAnimation();
 
-        TryDestroyNewScoreTextObj();
+        TryDestroyNewScoreTextObj(newScoreTextObj);
     }
 
-    private void TryDestroyNewScoreTextObj() {
+    private void TryDestroyNewScoreTextObj(GameObject newScoreTextObj) {
         try {
             if (newScoreTextObj != null) {
                 Destroy(newScoreTextObj);
@@ -1077,11 +1078,12 @@ public class Mode0 : Tetris, IConfirmHandler, IGameOverHandler, ISettingsHandler
     }
     #region SaveLayout
     /// <summary>
-    /// Nothing is saved when the board is empty, so the LastGameOver flag and previous save keys
-    /// keep their old values.
+    /// An empty board only marks the game over, so the next start offers no continue; the previous
+    /// save keys keep their old values.
     /// </summary>
     private void SaveLayout() {
         if (blocksExists.Count == 0) {
+            PlayerPrefs.SetString("LastGameOver" + modeIndex, "true");
             return;
         }
 
@@ -1123,7 +1125,10 @@ public class Mode0 : Tetris, IConfirmHandler, IGameOverHandler, ISettingsHandler
         }
         PlayerPrefs.SetString("LastPendingShapes" + modeIndex, tempString);
 
-        // Requires currentShape to be set; leaving before the first spawn would fail here.
+        // Before the first spawn the saved current shape and score still hold.
+        if (currentShape == null) {
+            return;
+        }
         tempString = currentShape.shapeName + "," + currentShape.state;
         PlayerPrefs.SetString("LastCurrentShape" + modeIndex, tempString);
 

@@ -1170,7 +1170,7 @@ public class Mode1 : Tetris, IConfirmHandler, IGameOverHandler, IGroupSelectHand
         seqScale.Append(tweener2);
         seq.Insert(0f, seqMove);
         seq.Insert(0f, seqScale);
-        seq.OnComplete(() => { OnNewScoreMoveAnimationComplete(group); });
+        seq.OnComplete(() => { OnNewScoreMoveAnimationComplete(newScore, newScoreTextObj); });
     }
 
     public virtual float GetOffsetNewScoreDst()
@@ -1178,7 +1178,7 @@ public class Mode1 : Tetris, IConfirmHandler, IGameOverHandler, IGroupSelectHand
         return 1.5f;
     }
 
-    void OnNewScoreMoveAnimationComplete(int group)
+    void OnNewScoreMoveAnimationComplete(int newScore, GameObject newScoreTextObj)
     {
         var scoreText = gameManager.scoreText.GetComponent<ScoreText>();
         // The shown score is increased only after the floating score text reaches the top, so the
@@ -1188,16 +1188,16 @@ public class Mode1 : Tetris, IConfirmHandler, IGameOverHandler, IGroupSelectHand
         SetMessageText();
         scoreText.score = score;
         scoreText.PlayScoreAnimation();
-        TryDestroyNewScoreTextObj(group);
+        TryDestroyNewScoreTextObj(newScoreTextObj);
     }
 
-    void TryDestroyNewScoreTextObj(int group)
+    void TryDestroyNewScoreTextObj(GameObject newScoreTextObj)
     {
         try
         {
-            if(newScoreTextObjs[group] != null)
+            if(newScoreTextObj != null)
             {
-                Destroy(newScoreTextObjs[group]);
+                Destroy(newScoreTextObj);
             }
         }
         catch (System.Exception e)
@@ -1528,11 +1528,12 @@ public class Mode1 : Tetris, IConfirmHandler, IGameOverHandler, IGroupSelectHand
         }
         if (noBlockExists)
         {
+            PlayerPrefs.SetString("LastGameOver" + modeIndex, "true");
             return;
         }
 
-        // The saved state is marked as not over only when some block exists; with an empty board
-        // nothing is written, so the next start reads whatever flags are already stored.
+        // The saved state is marked as not over only when some block exists; an empty board is
+        // marked over and nothing else is written, so the next start offers no continue.
         PlayerPrefs.SetString("LastGameOver" + modeIndex, "false");
         StringBuilder sb = new StringBuilder();
         string str;
@@ -1595,6 +1596,11 @@ public class Mode1 : Tetris, IConfirmHandler, IGameOverHandler, IGroupSelectHand
         for (int i = 0; i < groupCount; i++)
         {
             Shape currentShape = currentShapes[i];
+            // Before the first spawn the saved current shapes and score still hold.
+            if (currentShape == null)
+            {
+                return;
+            }
             str = currentShape.shapeName + ',' +
                 currentShape.state;
             if (i != groupCount - 1)

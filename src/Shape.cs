@@ -151,14 +151,15 @@ public class Shape : MonoBehaviour {
             return GetOffsetToAdjustRotation("Right", 0);
         } else if (IsMovableRight()) {
             int newOffset = 1; 
-            // This loop ends only when some rightward offset can rotate, and it has no upper limit
-            // on newOffset.
-            while(true) {
+            // Past colCount every offset is out of the border, so the search stops there and 0
+            // drops the rotation.
+            while(newOffset < mode.colCount) {
                 if (IsRotatable(newOffset)) {
                     return newOffset;
                 }
                 newOffset++;
             }
+            return 0;
         } else { // for i in middle of both sides
             return 0;
         }

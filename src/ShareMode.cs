@@ -61,7 +61,8 @@ public class ShareMode : MonoBehaviour {
 
     public void PlayCoinAnimation() {
         // Adds a full turn around the local Y axis every 0.7 s; a loop count of -1 repeats it
-        // without end.
+        // without end. The spin of an earlier Show is stopped first, so spins never stack.
+        coinImage.GetComponent<RectTransform>().DOKill();
         coinImage.GetComponent<RectTransform>().DORotate(new Vector3(0,360,0), 0.7f, RotateMode.LocalAxisAdd).SetLoops(-1);
     }
 

@@ -55,6 +55,8 @@ public class ShareModeResult : MonoBehaviour {
     }
 
     public void PlayCoinAnimation() {
+        // The spin of an earlier Show is stopped first, so spins never stack.
+        coinImage.GetComponent<RectTransform>().DOKill();
         coinImage.GetComponent<RectTransform>().DORotate(new Vector3(0,360,0), 0.7f, RotateMode.LocalAxisAdd).SetLoops(-1);
     }
 

@@ -74,7 +74,9 @@ public class ShareScoreResult : MonoBehaviour
 	}
 	
 	public void PlayCoinAnimation() {
-		// SetLoops(-1) repeats without end, adding a full turn about local Y every 0.7 s.
+		// SetLoops(-1) repeats without end, adding a full turn about local Y every 0.7 s. The spin
+		// of an earlier Show is stopped first, so spins never stack.
+		coinImage.GetComponent<RectTransform>().DOKill();
 		coinImage.GetComponent<RectTransform>().DORotate(new Vector3(0, 360, 0), 0.7f, DG.Tweening.RotateMode.LocalAxisAdd).SetLoops(-1);
 	}
 
@@ -102,9 +104,9 @@ public class ShareScoreResult : MonoBehaviour
 				DateTime lastShareTime = DateTime.Parse (lastShareString);
 				// The previous time is parsed before now overwrites it.
 				PlayerPrefs.SetString ("LastShareTime" + gameManager.modeIndex, DateTime.Now.ToString ());
-				TimeSpan timeSpan = DateTime.Now.Subtract (lastShareTime);
-				// Days counts whole 24-hour spans from the last share. A share 23 hours later
-				// still counts up, one 25 hours later starts again at 1.
+				TimeSpan timeSpan = DateTime.Now.Date.Subtract (lastShareTime.Date);
+				// Days counts calendar days since the last share's day. A share later the same day
+				// still counts up, the first one on a new day starts again at 1.
 				if (timeSpan.Days >= 1) {
 					gameManager.mode.countShareScore = 1;
 					PlayerPrefs.SetInt ("ShareCount" + gameManager.modeIndex, 1);

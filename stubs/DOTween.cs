@@ -46,7 +46,7 @@ namespace DG.Tweening {
     }
 
     public class Tweener : Tween {
-        readonly UnityEngine.Object target;
+        internal readonly UnityEngine.Object target;
         readonly Func<Action<float>> begin;
         Action<float> apply;
 
@@ -154,6 +154,11 @@ namespace DG.Tweening {
 
         static Tweener Make(UnityEngine.Object target, float duration, Func<Action<float>> begin) {
             return DOTween.Add(new Tweener(target, duration, begin));
+        }
+
+        // Stops the running tweens of the target where they stand.
+        public static int DOKill(this Component target) {
+            return DOTween.active.RemoveAll(t => t is Tweener && ((Tweener)t).target == (UnityEngine.Object)target);
         }
 
         public static Tweener DOMove(this Transform target, Vector3 endValue, float duration, bool snapping = false) {

@@ -62,7 +62,7 @@ public class JobTests : GameTest {
 
     [Fact]
     public void MultiBoardPlay_EachBoardClearsIntoOneScore() {
-        SaveGame(1, Cells(0, 5) + "#" + Cells(0, 5), "A,0#A,0", Queue + "#" + Queue);
+        SaveGame(1, Cells(0, 5) + "#" + Cells(1) + "|" + Cells(0, 5), "A,0#A,0", Queue + "#" + Queue);
         ContinueSaved(1);
         Mode1 mode = (Mode1)gm.mode;
         Assert.Single(mode.spliters);
@@ -72,7 +72,7 @@ public class JobTests : GameTest {
         WaitUntil(() => mode.currentShapes.All(s => s.shapeName == "O"), 15);
         Assert.Equal("...........", Row(0, 0));
         Assert.Equal("...........", Row(1, 0));
-        WaitUntil(() => TextOf("GameUIPanel/ScoreText") == "200", 6);
+        WaitUntil(() => TextOf("GameUIPanel/ScoreText") == "350", 6);
         Assert.Equal(new[] { "T", "L", "J" }, mode.pendingRandomShapeQuenes[1].Take(3).Select(q => q.GetComponent<Shape>().shapeName));
     }
 
@@ -284,6 +284,7 @@ public class JobTests : GameTest {
 
     [Fact]
     public void ShareScoreResult_BonusThreeTimesADayFailureAndInvalid() {
+        PlayerPrefs.SetInt("BestScore0", 1000);
         PlayToGameOver(300);
         Do("send OnShareScoreFailedHandler", "wait 0.1");
         Assert.Equal("Unfortunately, share failed.", TextOf("ShareScoreResultPanel/DescriptionText"));
@@ -298,7 +299,7 @@ public class JobTests : GameTest {
             Do("click ReceiveButton", "wait 3");
             int bonus = 500 * System.Math.Min(i, 3);
             Assert.Equal(300 + bonus, gm.mode.score);
-            Assert.Equal(300 + bonus, PlayerPrefs.GetInt("BestScore0"));
+            Assert.Equal(System.Math.Max(1000, 300 + bonus), PlayerPrefs.GetInt("BestScore0"));
             Assert.Equal("Score: " + (300 + bonus), TextOf("GameOverPanel/ScoreText"));
         }
         Assert.Equal(4, PlayerPrefs.GetInt("ShareCount0"));

@@ -108,6 +108,31 @@ public class RuleTests : GameTest {
     }
 
     [Fact]
+    public void RotationWithNoRoomOnEitherSideIsDropped() {
+        SaveGame(0, "10,3|10,7", "I,1", Queue);
+        ContinueSaved(0);
+        Do("click PauseButton");
+        Shape shape = gm.mode.currentShape;
+        shape.SetPosition(10, 0);
+        Assert.True(System.Threading.Tasks.Task.Run(() => shape.Rotate()).Wait(3000));
+        Assert.Equal(1, shape.state);
+        Assert.Equal(0, shape.col);
+    }
+
+    [Fact]
+    public void ClearsWithinOneScoreFlightEachCountTheirOwn() {
+        SaveGame(0, Cells(0, 5) + "|" + Cells(1, 4, 5) + "|" + Cells(2, 4, 5), "A,0", Queue);
+        ContinueSaved(0);
+        Do("touch 1 began 900 500", "touch 1 moved 900 300", "touch 1 ended 900 300", "wait 1.2");
+        Do("touch 2 began 900 500", "touch 2 moved 900 300", "touch 2 ended 900 300", "wait 1");
+        Assert.NotNull(Obj("Score100(Clone)"));
+        Assert.NotNull(Obj("Score250(Clone)"));
+        Do("wait 4");
+        Assert.Equal(350, gm.mode.score);
+        Assert.Null(Obj("Score100(Clone)"));
+    }
+
+    [Fact]
     public void MultiBoardHomeSavesEachBoardApart() {
         string boards = Cells(0, 5) + "#" + "0,3|1,3";
         SaveGame(1, boards, "T,0#Z,1", Queue + "#" + Queue, 250);
