@@ -6,8 +6,6 @@ public class ExitConfirm : MonoBehaviour {
 
 	// Attributes
 
-	bool IsHomeClicked;
-
 	public GameObject closeButton;
 	public GameObject logoImage;
 
@@ -121,7 +119,6 @@ public class ExitConfirm : MonoBehaviour {
 	// Call Back of Animation
 	public void OnContinueClick(){
 
-		IsHomeClicked = false;
 		Common.PlayPanelFadeOutAnimation(this.gameObject, Common.durationPanelFade).OnComplete(() => {
 			// The first click's own choice runs; a second click during the fade is dropped.
 			this.OnOutAnimationComplete(false);
@@ -129,8 +126,6 @@ public class ExitConfirm : MonoBehaviour {
 	}
 		
 	public void OnHomeClick(){
-
-		IsHomeClicked = true;
 
 		Common.PlayPanelFadeOutAnimation(this.gameObject, Common.durationPanelFade).OnComplete(() => {
 			this.OnOutAnimationComplete(true);
