@@ -41,31 +41,31 @@ public class ExitConfirm : MonoBehaviour {
 	void SetTextOfButtons(){
 
 
-		Button[] Buttons = this.gameObject.GetComponentsInChildren<Button> ();
+		Button[] buttons = this.gameObject.GetComponentsInChildren<Button> ();
 
-		foreach (Button butt in Buttons) {
+		foreach (Button button in buttons) {
 
-			Text firsttext_of_butt = butt.gameObject.GetComponentInChildren<Text> ();
+			Text buttonText = button.gameObject.GetComponentInChildren<Text> ();
 
-			if (butt.name == "HomeButton") {
+			if (button.name == "HomeButton") {
 				if (Common.IsChinese ()) {
-					firsttext_of_butt.text = "主页";
+					buttonText.text = "主页";
 
 				} else {
-					firsttext_of_butt.text = "Home";
+					buttonText.text = "Home";
 				}
 
-			}else if (butt.name == "ContinueButton") {
+			}else if (button.name == "ContinueButton") {
 				if (Common.IsChinese ()) {
-					firsttext_of_butt.text = "继续";
+					buttonText.text = "继续";
 				} else {
-					firsttext_of_butt.text = "Continue";
+					buttonText.text = "Continue";
 				}
 			}
 
 			// Applied to every child button, including ones that are neither Home nor Continue.
 			float size = (Common.IsChinese()==true)? 0.75f: 0.5f;
-			Common.SetFontSize(butt.gameObject,size);
+			Common.SetFontSize(button.gameObject,size);
 		}
 
 

@@ -61,11 +61,6 @@ public class Mode0 : Tetris, IConfirmHandler, IGameOverHandler, ISettingsHandler
      */
     public override float sensitivity { get; set; }
 
-    /// <summary>
-    /// Not used by the code shown.
-    /// </summary>
-    private static readonly object lockObj = new object();
-
     public int scoreUpdating { get; set; }
     #endregion
 
@@ -161,8 +156,7 @@ public class Mode0 : Tetris, IConfirmHandler, IGameOverHandler, ISettingsHandler
                 m_SubsetCoordinatesExists = new List<int[]>[rowCount];
 
                 for (int i = 0; i < subsetCoordinatesExists.Length; i++) {
-                    List<int[]> list = new List<int[]>();
-                    subsetCoordinatesExists[i] = list;
+                    subsetCoordinatesExists[i] = new List<int[]>();
                 }
             }
 
@@ -266,8 +260,8 @@ public class Mode0 : Tetris, IConfirmHandler, IGameOverHandler, ISettingsHandler
         messageTextObj.SetActive(true);
         messageTextObj.GetComponent<MessageText>().InitText();
         float messageTextObjHeight = messageTextObj.GetComponent<RectTransform>().rect.height;
-        Vector3 scoreTextObjPos = new Vector3(messageTextObj.transform.position.x, -messageTextObjHeight / 2, 0.0f);
-        messageTextObj.transform.position = scoreTextObjPos;
+        Vector3 messageTextObjPos = new Vector3(messageTextObj.transform.position.x, -messageTextObjHeight / 2, 0.0f);
+        messageTextObj.transform.position = messageTextObjPos;
         messageTextObj.GetComponent<RectTransform>().DOMoveY(messageTextObjHeight / 2, Common.durationBackgroundInit);
     }
 
@@ -369,11 +363,11 @@ public class Mode0 : Tetris, IConfirmHandler, IGameOverHandler, ISettingsHandler
     /// default.
     /// </summary>
     public void InitSensitivity() {
-        float temp = PlayerPrefs.GetFloat("LastSensitivity" + modeIndex);
-        if (temp == .0f) {
+        float lastSensitivity = PlayerPrefs.GetFloat("LastSensitivity" + modeIndex);
+        if (lastSensitivity == .0f) {
             sensitivity = Common.sensitivityDefault;
         } else {
-            sensitivity = temp;
+            sensitivity = lastSensitivity;
         }
     }
 
@@ -393,10 +387,10 @@ public class Mode0 : Tetris, IConfirmHandler, IGameOverHandler, ISettingsHandler
             return;
         }
 
-        string[] positionsAndColorsString = lastBlocksExistsString.Split('|');
-        for (int i = 0; i < positionsAndColorsString.Length; i++) {
-            int row = int.Parse(positionsAndColorsString[i].Split(',')[0]);
-            int col = int.Parse(positionsAndColorsString[i].Split(',')[1]);
+        string[] positionsString = lastBlocksExistsString.Split('|');
+        for (int i = 0; i < positionsString.Length; i++) {
+            int row = int.Parse(positionsString[i].Split(',')[0]);
+            int col = int.Parse(positionsString[i].Split(',')[1]);
             GameObject blockObj = GameObject.Instantiate(gameManager.block);
             Block blockIns = blockObj.GetComponent<Block>();
             blockIns.mode = this;

@@ -243,13 +243,12 @@ public class Mode1 : Tetris, IConfirmHandler, IGameOverHandler, IGroupSelectHand
                 m_SubsetCoordinatesExists = new List<int[]>[rowCount][];
                 for (int i = 0; i < groupCount; i++)
                 {
-                    List<int[]>[] lsts = new List<int[]>[rowCount];
-                    for (int j = 0; j < lsts.Length; j++)
+                    List<int[]>[] subsets = new List<int[]>[rowCount];
+                    for (int j = 0; j < subsets.Length; j++)
                     {
-                        List<int[]> lst = new List<int[]>();
-                        lsts[j] = lst;
+                        subsets[j] = new List<int[]>();
                     }
-                    m_SubsetCoordinatesExists[i] = lsts;
+                    m_SubsetCoordinatesExists[i] = subsets;
                 }
             }
             return m_SubsetCoordinatesExists;
@@ -283,8 +282,7 @@ public class Mode1 : Tetris, IConfirmHandler, IGameOverHandler, IGroupSelectHand
                 m_PendingRandomShapeQuenes = new GameObject[Common.pendingCount][];
                 for (int i = 0; i < groupCount; i++)
                 {
-                    GameObject[] objs = new GameObject[Common.pendingCount];
-                    m_PendingRandomShapeQuenes[i] = objs;
+                    m_PendingRandomShapeQuenes[i] = new GameObject[Common.pendingCount];
                 }
             }
             return m_PendingRandomShapeQuenes;
@@ -1391,15 +1389,15 @@ public class Mode1 : Tetris, IConfirmHandler, IGameOverHandler, IGroupSelectHand
         {
             // Destroys the board's blocks, then rebuilds the derived sets so no stale coordinates
             // remain for the next game.
-            List<Block> blocksExistsThisGroupblocksExistsThisGroup = blocksExists[i];
-            for (int j = 0; j < blocksExistsThisGroupblocksExistsThisGroup.Count; j++)
+            List<Block> blocksExistsThisGroup = blocksExists[i];
+            for (int j = 0; j < blocksExistsThisGroup.Count; j++)
             {
-                if (blocksExistsThisGroupblocksExistsThisGroup[j] != null)
+                if (blocksExistsThisGroup[j] != null)
                 {
-                    Destroy(blocksExistsThisGroupblocksExistsThisGroup[j].gameObject);
+                    Destroy(blocksExistsThisGroup[j].gameObject);
                 }
             }
-            blocksExistsThisGroupblocksExistsThisGroup.Clear();
+            blocksExistsThisGroup.Clear();
             UpdateSets(i);
 
             List<Shape> shapesExistsThisGroup = shapesExists[i];

@@ -215,12 +215,12 @@ public class Mode2 : Mode1
                 for (int i = 0; i < groupCount; i++)
                 {
                     // Each board gets one coordinate list per row, 21 in all.
-                    List<int[]>[] temp1 = new List<int[]>[rowCount];
-                    for (int j = 0; j < temp1.Length; j++)
+                    List<int[]>[] subsets = new List<int[]>[rowCount];
+                    for (int j = 0; j < subsets.Length; j++)
                     {
-                        temp1[j] = new List<int[]>();
+                        subsets[j] = new List<int[]>();
                     }
-                    m_SubsetCoordinatesExists[i] = temp1;
+                    m_SubsetCoordinatesExists[i] = subsets;
                 }
             }
             return m_SubsetCoordinatesExists;
@@ -256,8 +256,7 @@ public class Mode2 : Mode1
                 m_PendingRandomShapeQuenes = new GameObject[Common.pendingCount][];
                 for (int i = 0; i < groupCount; i++)
                 {
-                    GameObject[] temp1 = new GameObject[Common.pendingCount];
-                    m_PendingRandomShapeQuenes[i] = temp1;
+                    m_PendingRandomShapeQuenes[i] = new GameObject[Common.pendingCount];
                 }
             }
             return m_PendingRandomShapeQuenes;

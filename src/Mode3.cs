@@ -206,12 +206,12 @@ public class Mode3 : Mode2
                 m_SubsetCoordinatesExists = new List<int[]>[rowCount][];
                 for (int i = 0; i < groupCount; i++)
                 {
-                    List<int[]>[] temp1 = new List<int[]>[rowCount];
-                    for (int j = 0; j < temp1.Length; j++)
+                    List<int[]>[] subsets = new List<int[]>[rowCount];
+                    for (int j = 0; j < subsets.Length; j++)
                     {
-                        temp1[j] = new List<int[]>();
+                        subsets[j] = new List<int[]>();
                     }
-                    m_SubsetCoordinatesExists[i] = temp1;
+                    m_SubsetCoordinatesExists[i] = subsets;
                 }
             }
             return m_SubsetCoordinatesExists;
@@ -246,8 +246,7 @@ public class Mode3 : Mode2
                 m_PendingRandomShapeQuenes = new GameObject[Common.pendingCount][];
                 for (int i = 0; i < groupCount; i++)
                 {
-                    GameObject[] temp1 = new GameObject[Common.pendingCount];
-                    m_PendingRandomShapeQuenes[i] = temp1;
+                    m_PendingRandomShapeQuenes[i] = new GameObject[Common.pendingCount];
                 }
             }
             return m_PendingRandomShapeQuenes;

@@ -31,14 +31,14 @@ public class ShareMode : MonoBehaviour {
     }
 
     void SetButtonText() {        
-        string texty = "分  享";
-        string textn = "Share";
-        shareButton.GetComponentInChildren<Text>().text = Common.IsChinese() ? texty : textn;
+        string shareZh = "分  享";
+        string shareEn = "Share";
+        shareButton.GetComponentInChildren<Text>().text = Common.IsChinese() ? shareZh : shareEn;
         Common.SetFontSize(shareButton, 0.6f);
 
-        string textyNo = "以  后";
-        string textnNo = "Later";
-        laterButton.GetComponentInChildren<Text>().text = Common.IsChinese() ? textyNo : textnNo;
+        string laterZh = "以  后";
+        string laterEn = "Later";
+        laterButton.GetComponentInChildren<Text>().text = Common.IsChinese() ? laterZh : laterEn;
         float fontSize = Common.IsChinese() ? 0.6f : 0.6f;
         Common.SetFontSize(laterButton, fontSize);
 
