@@ -56,10 +56,10 @@ public class Common : MonoBehaviour {
 		float adjust = pendingIndex == pendingCount - 1 ? 0 : pendingIndex == 1 || pendingIndex == 2 ? -1 : 1;
 		// The last slot sits on the top row and lower indices step down. With 20 rows and a step
 		// of 3, rows are 9.4, 13.6, 16.6 and 19 for indices 0 to 3.
-		float row = (float)(mode.rowCount - 1) - intervalRow * (pendingCount - 1 - pendingIndex + adjust / 5f);
+		float row = mode.rowCount - 1 - intervalRow * (pendingCount - 1 - pendingIndex + adjust / 5f);
 
 		// Pending shapes sit one column to the right of the board's last column.
-		float col = (float)mode.colCount + 1;
+		float col = mode.colCount + 1;
 
 		return new float[]{ row, col };
 	}
@@ -193,28 +193,28 @@ public class Common : MonoBehaviour {
 		// leaves prefab null, and GetComponent then throws.
 		switch (index) {
 		case 0 :
-			prefab = GameObject.Instantiate (gm.O) as GameObject;
+			prefab = GameObject.Instantiate (gm.O);
 			break;
 		case 1 :
-			prefab = GameObject.Instantiate (gm.I) as GameObject;
+			prefab = GameObject.Instantiate (gm.I);
 			break;
 		case 2 :
-			prefab = GameObject.Instantiate (gm.T) as GameObject;
+			prefab = GameObject.Instantiate (gm.T);
 			break;
 		case 3 :
-			prefab = GameObject.Instantiate (gm.L) as GameObject;
+			prefab = GameObject.Instantiate (gm.L);
 			break;
 		case 4 :
-			prefab = GameObject.Instantiate (gm.J) as GameObject;
+			prefab = GameObject.Instantiate (gm.J);
 			break;
 		case 5 :
-			prefab = GameObject.Instantiate (gm.S) as GameObject;
+			prefab = GameObject.Instantiate (gm.S);
 			break;
 		case 6 :
-			prefab = GameObject.Instantiate (gm.Z) as GameObject;
+			prefab = GameObject.Instantiate (gm.Z);
 			break;
 		case 7 :
-			prefab = GameObject.Instantiate (gm.A) as GameObject;
+			prefab = GameObject.Instantiate (gm.A);
 			break;
 		}
 
@@ -246,28 +246,28 @@ public class Common : MonoBehaviour {
 		// Only the bare names ("O", not "O1") are matched; the "1" prefabs are the tip variants.
 		switch (shapeName) {
 		case "O":
-			prefab = GameObject.Instantiate (gm.O1) as GameObject;
+			prefab = GameObject.Instantiate (gm.O1);
 			break;
 		case "I":
-			prefab = GameObject.Instantiate (gm.I1) as GameObject;
+			prefab = GameObject.Instantiate (gm.I1);
 			break;
 		case "T":
-			prefab = GameObject.Instantiate (gm.T1) as GameObject;
+			prefab = GameObject.Instantiate (gm.T1);
 			break;
 		case "L":
-			prefab = GameObject.Instantiate (gm.L1) as GameObject;
+			prefab = GameObject.Instantiate (gm.L1);
 			break;
 		case "J":
-			prefab = GameObject.Instantiate (gm.J1) as GameObject;
+			prefab = GameObject.Instantiate (gm.J1);
 			break;
 		case "S":
-			prefab = GameObject.Instantiate (gm.S1) as GameObject;
+			prefab = GameObject.Instantiate (gm.S1);
 			break;
 		case "Z":
-			prefab = GameObject.Instantiate (gm.Z1) as GameObject;
+			prefab = GameObject.Instantiate (gm.Z1);
 			break;
 		case "A":
-			prefab = GameObject.Instantiate (gm.A1) as GameObject;
+			prefab = GameObject.Instantiate (gm.A1);
 			break;
 		}
 
@@ -291,16 +291,16 @@ public class Common : MonoBehaviour {
 		// Only the four values GetScore produces are matched; any other score returns null.
 		switch (score) {
 		case 100 :
-			prefab = GameObject.Instantiate (gm.score100) as GameObject;
+			prefab = GameObject.Instantiate (gm.score100);
 			break;
 		case 250 :
-			prefab = GameObject.Instantiate (gm.score250) as GameObject;
+			prefab = GameObject.Instantiate (gm.score250);
 			break;
 		case 500 :
-			prefab = GameObject.Instantiate (gm.score500) as GameObject;
+			prefab = GameObject.Instantiate (gm.score500);
 			break;
 		case 1000 :
-			prefab = GameObject.Instantiate (gm.score1000) as GameObject;
+			prefab = GameObject.Instantiate (gm.score1000);
 			break;
 		}
 

@@ -208,19 +208,19 @@ public class GameManager : MonoBehaviour {
     void CreateMode(int modeIndex) {
     	switch(modeIndex) {
         case 0: {
-            mode = gameObject.AddComponent<Mode0>() as Tetris;
+            mode = gameObject.AddComponent<Mode0>();
             break;
         }
         case 1: {
-            mode = gameObject.AddComponent<Mode1>() as Tetris;
+            mode = gameObject.AddComponent<Mode1>();
             break;
         }
         case 2: {
-            mode = gameObject.AddComponent<Mode2>() as Tetris;
+            mode = gameObject.AddComponent<Mode2>();
             break;
         }
         case 3: {
-            mode = gameObject.AddComponent<Mode3>() as Tetris;
+            mode = gameObject.AddComponent<Mode3>();
             break;
         }
     	}

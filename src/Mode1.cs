@@ -887,7 +887,7 @@ public class Mode1 : Tetris, IConfirmHandler, IGameOverHandler, IGroupSelectHand
         newPendingShapeObj.transform.position = localPositionsThisGroup[pendingQueue.Length - 1];
         for(int i = 0; i < pendingQueue.Length; i++)
         {
-            pendingQueue[i].GetComponent<Transform>().DOScale((Vector3)lScalesThisGroup[i], 1f);
+            pendingQueue[i].GetComponent<Transform>().DOScale(lScalesThisGroup[i], 1f);
             pendingQueue[i].GetComponent<Transform>().DOMove(localPositionsThisGroup[i], 1f);
         }
         return buff;
