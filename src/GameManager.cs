@@ -711,7 +711,7 @@ public class GameManager : MonoBehaviour {
 			go.transform.position = new Vector2(- width0 / 2f, go.transform.position.y);
 			Tweener tw0 = go.GetComponent<RectTransform>().DOMoveX(targetX, allTime);
 			tw0.SetEase(Ease.InSine);
-			seq.Insert(i * 0.1f, tw0);
+			seq.Insert(i * Common.intervalModeButtonInOut, tw0);
 		}
         seq.OnComplete(() => ShowRateReminder());
     }
@@ -835,7 +835,7 @@ public class GameManager : MonoBehaviour {
         rect = go.GetComponent<RectTransform>();
         tw = rect.DOMoveX(targetX1, allTime);
         tw.SetEase(Ease.OutSine);
-        seq.Insert(0f + 0.1f, tw);
+        seq.Insert(Common.intervalModeButtonInOut, tw);
         int startIndex = 0;
         for(var i=0; i<modeButtons.Length; i++) {
         	if(modeButtons[i] == go) {
@@ -851,7 +851,7 @@ public class GameManager : MonoBehaviour {
             rect = modeButtons[startIndex].GetComponent<RectTransform>();
             tw = rect.DOMoveX(targetX1, allTime);
             tw.SetEase(Ease.OutSine);
-            seq.Insert((j + 2) * 0.1f, tw);
+            seq.Insert((j + 2) * Common.intervalModeButtonInOut, tw);
         }
         seq.OnComplete(() => EnterGame());
     }

@@ -91,7 +91,7 @@ public class RestartConfirm : MonoBehaviour {
     }
     public void OnContinueClick(){
         isRestartClicked=false;
-        Tweener tweener=Common.PlayPanelFadeOutAnimation(gameObject,0.7f);
+        Tweener tweener=Common.PlayPanelFadeOutAnimation(gameObject,Common.durationPanelFade);
         tweener.OnComplete(delegate()
         {
             OnOutAnimationComplete(isRestartClicked);
@@ -101,7 +101,7 @@ public class RestartConfirm : MonoBehaviour {
         // The flag is set before the fade starts, so the completion callback reads the choice made
         // on the latest click.
         isRestartClicked=true;
-        Tweener tweener=Common.PlayPanelFadeOutAnimation(gameObject,0.7f);
+        Tweener tweener=Common.PlayPanelFadeOutAnimation(gameObject,Common.durationPanelFade);
         tweener.OnComplete(delegate()
         {
             OnOutAnimationComplete(isRestartClicked);
