@@ -186,8 +186,8 @@ public class GameOver : MonoBehaviour
             return;
 
         // The cast throws if the mode doesn't implement IGameOverHandler.
-        var ih = (IGameOverHandler)mode;
-        ih.OnReplayClick();
+        var handler = (IGameOverHandler)mode;
+        handler.OnReplayClick();
     }
 
     public void OnGameOverReturnClick()
@@ -195,8 +195,8 @@ public class GameOver : MonoBehaviour
         if (shareScoreResultPanel.GetComponent<ShareScoreResult>().isShowing)
             return;
 
-        var ih = (IGameOverHandler)mode;
-        ih.OnGameOverHomeClick();
+        var handler = (IGameOverHandler)mode;
+        handler.OnGameOverHomeClick();
     }
 
     public void OnShareClick()

@@ -21,18 +21,18 @@ public class IOSCallback : MonoBehaviour {
     {
         // The result panel gets the game manager and the outcome before Show, so it can display
         // it.
-        var sr = gameManager.gameOverPanel.GetComponent<GameOver>().shareScoreResultPanel.GetComponent<ShareScoreResult>();
-        sr.gameManager = gameManager;
-        sr.shareSuccess = true;
-        sr.Show();
+        var shareResult = gameManager.gameOverPanel.GetComponent<GameOver>().shareScoreResultPanel.GetComponent<ShareScoreResult>();
+        shareResult.gameManager = gameManager;
+        shareResult.shareSuccess = true;
+        shareResult.Show();
     }
 
     public void OnShareScoreFailedHandler()
     {
-        var sr = gameManager.gameOverPanel.GetComponent<GameOver>().shareScoreResultPanel.GetComponent<ShareScoreResult>();
-        sr.gameManager = gameManager;
-        sr.shareSuccess = false;
-        sr.Show();
+        var shareResult = gameManager.gameOverPanel.GetComponent<GameOver>().shareScoreResultPanel.GetComponent<ShareScoreResult>();
+        shareResult.gameManager = gameManager;
+        shareResult.shareSuccess = false;
+        shareResult.Show();
     }
 
     /// <summary>
@@ -45,18 +45,18 @@ public class IOSCallback : MonoBehaviour {
 
     public void OnShareModeSuccessHandler()
     {
-        var sr = gameManager.shareModeResultPanel.GetComponent<ShareModeResult>();
-        sr.gameManager = gameManager;
-        sr.shareSuccess = true;
-        sr.Show();
+        var shareResult = gameManager.shareModeResultPanel.GetComponent<ShareModeResult>();
+        shareResult.gameManager = gameManager;
+        shareResult.shareSuccess = true;
+        shareResult.Show();
     }
 
     public void OnShareModeFailedHandler()
     {
-        var sr = gameManager.shareModeResultPanel.GetComponent<ShareModeResult>();
-        sr.gameManager = gameManager;
-        sr.shareSuccess = false;
-        sr.Show();
+        var shareResult = gameManager.shareModeResultPanel.GetComponent<ShareModeResult>();
+        shareResult.gameManager = gameManager;
+        shareResult.shareSuccess = false;
+        shareResult.Show();
     }
 
     public void OnShareModeInvalidHandler()

@@ -851,7 +851,7 @@ public class Mode1 : Tetris, IConfirmHandler, IGameOverHandler, IGroupSelectHand
     {
         GameObject[] pendingQueue = pendingRandomShapeQuenes[group];
         List<int[]> subsetCoordinatesHole = coordinatesHole[group];
-        Shape buff = pendingQueue[0].GetComponent<Shape>();
+        Shape firstShape = pendingQueue[0].GetComponent<Shape>();
         Vector3[] localPositionsThisGroup = positionsPendingRandomShapes[group];
         Vector2[] lScalesThisGroup = Common.GetLocalScalesPendingShape();
         // Places each queued shape at its slot's scale and position before the shift, so the
@@ -863,7 +863,7 @@ public class Mode1 : Tetris, IConfirmHandler, IGameOverHandler, IGroupSelectHand
             pendingQueue[i].transform.position = localPositionsThisGroup[i];
         }
         // Shifts the queue forward by one and lowers each pendingIndex to match, then fills the
-        // last slot with a new shape. The first entry is kept in buff before it is overwritten.
+        // last slot with a new shape. The first entry is kept in firstShape before it is overwritten.
         for (int i = 0; i < pendingQueue.Length - 1; i++)
         {
             pendingQueue[i] = pendingQueue[i + 1];
@@ -890,7 +890,7 @@ public class Mode1 : Tetris, IConfirmHandler, IGameOverHandler, IGroupSelectHand
             pendingQueue[i].GetComponent<Transform>().DOScale(lScalesThisGroup[i], 1f);
             pendingQueue[i].GetComponent<Transform>().DOMove(localPositionsThisGroup[i], 1f);
         }
-        return buff;
+        return firstShape;
     }
 
     IEnumerator SpawnMoves(int group)
